@@ -245,7 +245,7 @@ public class ShipType : MonoBehaviour {
 
 		// Close environment and add colors
 		mainRoom.FindLocks();
-		sanctuaryStation.SetFixed();
+		sanctuaryStation.SetFixed(true);
 		foreach (var c in mainRoom.connections.Values) {
 			if (c is Airlock) {
 				(c as Airlock).CloseDoor();

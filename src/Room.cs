@@ -103,20 +103,15 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 	}
 
 	/// <summary>
-	/// This guard stops the recursion when locks form a cycle, because every lock is listed in both
-	/// rooms.
-	/// </summary>
-	protected bool fixLocksLooped;
-
-	/// <summary>
 	/// The joint lives on the GameObject of the room that created the lock. Its linearOffset points
 	/// from that room to the other. The owner places the other room at position plus offset; the
-	/// non-owner uses minus. Owner at (0,0) with offset (5,0) puts the partner at (5,0).
+	/// non-owner uses minus. Owner at (0,0) with offset (5,0) puts the partner at (5,0). The done set
+	/// stops the recursion when locks form a cycle, because every lock is listed in both rooms.
 	/// </summary>
-	public void FixLocks() {
-		if (fixLocksLooped)
+	public void FixLocks(HashSet<Room> done = null) {
+		done = done ?? new HashSet<Room>();
+		if (!done.Add(this))
 			return;
-		fixLocksLooped = true;
 		foreach (var lockP in roomLocks) {
 			Vector2 myLinearOffset = (Vector2)transform.position - (Vector2)lockP.Key.transform.position;
 			if (lockP.Value.gameObject == gameObject && ! IsKindaEqual(myLinearOffset, lockP.Value.linearOffset)) {
@@ -126,12 +121,9 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 				lockP.Key.transform.position = (Vector2)transform.position - lockP.Value.linearOffset;
 			}
 			lockP.Key.body.velocity = Vector2.zero;
-			lockP.Key.FixLocks();
+			lockP.Key.FixLocks(done);
 		}
-		fixLocksLooped = false;
 	}
-
-	protected bool findingLocks;
 
 	public bool Near(Vector3 v1, Vector3 v2) {
 		return (v1 - v2).magnitude < 0.2f;
@@ -142,10 +134,10 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 	/// since a diagonal neighbour is about 7.07 away. A lock needs doorways facing each other on
 	/// both rooms. Rooms of this room's own ship are checked too.
 	/// </summary>
-	public void FindLocks(bool recursive = true) {
-		if (findingLocks)
+	public void FindLocks(bool recursive = true, HashSet<Room> done = null) {
+		done = done ?? new HashSet<Room>();
+		if (!done.Add(this))
 			return;
-		findingLocks = true;
 
 		foreach (var s in ShipType.inst.ships) {
 			foreach (var r in s.rooms) {
@@ -169,14 +161,13 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 			}
 		}
 
-		// Recursion spreads lock discovery through the whole locked group. The findingLocks guard
-		// stops cycles.
+		// Recursion spreads lock discovery through the whole locked group. The done set stops
+		// cycles.
 		if (recursive) {
 			foreach (var r in roomLocks.Keys) {
-				r.FindLocks(true);
+				r.FindLocks(true, done);
 			}
 		}
-		findingLocks = false;
 	}
 
 	protected bool makingOpen;
@@ -367,23 +358,20 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 		}
 	}
 
-	protected bool cancellingMove;
-
 	/// <summary>
-	/// The guard stops the recursion through mutual locks.
+	/// The stopped set ends the recursion through mutual locks.
 	/// </summary>
-	public void CancelMove() {
-		if (cancellingMove)
+	public void CancelMove(HashSet<Room> stopped = null) {
+		stopped = stopped ?? new HashSet<Room>();
+		if (!stopped.Add(this))
 			return;
-		cancellingMove = true;
 		if (connect != null) {
 			connect.gameObject.SetActive(false);
 		}
 		maxVelocity = 0;
 		foreach (var w in roomLocks.Keys) {
-			w.CancelMove();
+			w.CancelMove(stopped);
 		}
-		cancellingMove = false;
 	}
 
 	public void OnEndDrag(PointerEventData eventData) {

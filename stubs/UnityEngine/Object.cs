@@ -66,6 +66,10 @@ namespace UnityEngine {
 			return copy;
 		}
 
+		public static T[] FindObjectsOfType<T>() where T : Object {
+			return Engine.components.OfType<T>().Where(c => !c.destroyed).ToArray();
+		}
+
 		/// <summary>
 		/// Takes effect at the end of the frame.
 		/// </summary>

@@ -379,9 +379,12 @@ public class JobTests {
 		var p = Play.Party();
 		var alien = p.Drifting().aliens[0];
 		Assert.InRange(alien.walkSpeed, 0, 3);
+		alien.walkDir = Vector2.down;
+		alien.walkSpeed = 5;
 		alien.OnCollisionEnter2D(new Collision2D { contacts = new[] { new ContactPoint2D { normal = Vector2.up } } });
 		Assert.True(alien.walkDir.y > 0);
 		Assert.Equal(1, alien.walkDir.magnitude, 3);
+		Assert.InRange(alien.walkSpeed, 0, 3);
 		var doorway = alien.room.connections.Values.First();
 		doorway.OnTriggerEnter2D(alien.gameObject.AddComponent<Collider2D>());
 		Assert.Equal(8, alien.gameObject.layer);

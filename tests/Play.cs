@@ -17,8 +17,8 @@ public static class Play {
 		return new Player(Scene.Build());
 	}
 
-	public static Player Party(int seed = 1) {
-		var p = New(seed);
+	public static Player Party(int seed = 1, string prefs = null) {
+		var p = New(seed, prefs);
 		p.Wait(4);
 		p.Close();
 		p.Close();

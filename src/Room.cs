@@ -75,7 +75,7 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 				body.AddForce((force).normalized * thrustForce * size);
 			}
 			else if (body.velocity.magnitude > maxVelocity) {
-				Vector2 force = (Vector2)dir - body.velocity * 2;
+				Vector2 force = -body.velocity;
 				body.AddForce((force).normalized * thrustForce * size);
 			}
 		}
@@ -173,7 +173,8 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 	protected bool makingOpen;
 
 	/// <summary>
-	/// This opens doorways on both sides of every room in the same ship that sits one cell away.
+	/// This opens doorways on both sides of every room in the same ship that sits one cell away,
+	/// where both facing sides are still free.
 	/// </summary>
 	public void MakeOpen(bool recursive = true) {
 		if (makingOpen)
@@ -181,19 +182,19 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 		makingOpen = true;
 
 		foreach (var r in ship.rooms) {
-			if (!connections.ContainsKey(Vector2.left) && Near(r.transform.position, transform.position + Vector3.left * 5)) {
+			if (!connections.ContainsKey(Vector2.left) && !r.connections.ContainsKey(Vector2.right) && Near(r.transform.position, transform.position + Vector3.left * 5)) {
 				AddConnection(ShipType.inst.MakeOpenConnection(), Vector3.left);
 				r.AddConnection(ShipType.inst.MakeOpenConnection(), Vector3.right);
 			}
-			if (!connections.ContainsKey(Vector2.right) && Near(r.transform.position, transform.position + Vector3.right * 5)) {
+			if (!connections.ContainsKey(Vector2.right) && !r.connections.ContainsKey(Vector2.left) && Near(r.transform.position, transform.position + Vector3.right * 5)) {
 				AddConnection(ShipType.inst.MakeOpenConnection(), Vector3.right);
 				r.AddConnection(ShipType.inst.MakeOpenConnection(), Vector3.left);
 			}
-			if (!connections.ContainsKey(Vector2.up) && Near(r.transform.position, transform.position + Vector3.up * 5)) {
+			if (!connections.ContainsKey(Vector2.up) && !r.connections.ContainsKey(Vector2.down) && Near(r.transform.position, transform.position + Vector3.up * 5)) {
 				AddConnection(ShipType.inst.MakeOpenConnection(), Vector3.up);
 				r.AddConnection(ShipType.inst.MakeOpenConnection(), Vector3.down);
 			}
-			if (!connections.ContainsKey(Vector2.down) && Near(r.transform.position, transform.position + Vector3.down * 5)) {
+			if (!connections.ContainsKey(Vector2.down) && !r.connections.ContainsKey(Vector2.up) && Near(r.transform.position, transform.position + Vector3.down * 5)) {
 				AddConnection(ShipType.inst.MakeOpenConnection(), Vector3.down);
 				r.AddConnection(ShipType.inst.MakeOpenConnection(), Vector3.up);
 			}

@@ -5,10 +5,10 @@ public class SoulCounter : MonoBehaviour {
 	public UnityEngine.UI.Text timeText;
 
 	private void Update () {
-		// Saved souls turn green at the 150 target. Lost souls turn red at the 15 limit.
+		// Saved souls turn green at the 150 target. Lost souls turn orange at 10 and red at the 15 limit.
 		numberText.text = ShipType.inst.inNeedSouls + "\n";
 		numberText.text += "<color=" + (ShipType.inst.savedSouls >= 150 ? "#00ff00" : "#ffffff") + ">" + ShipType.inst.savedSouls + "</color> / 150\n";
-		numberText.text += "<color=" + (ShipType.inst.lostSouls >= 15 ? "#D00000" : (ShipType.inst.lostSouls >= 15 ? "#FFB800" : "#ffffff")) + ">" + ShipType.inst.lostSouls + "</color> / 15";
+		numberText.text += "<color=" + (ShipType.inst.lostSouls >= 15 ? "#D00000" : (ShipType.inst.lostSouls >= 10 ? "#FFB800" : "#ffffff")) + ">" + ShipType.inst.lostSouls + "</color> / 15";
 
 		if (ShipType.inst.mission != null) {
 			// Minutes and zero-padded seconds; for example, 125.4 s shows as 2:05.

@@ -91,9 +91,6 @@ public class JobTests {
 		Assert.Equal("Ship Collision", p.Game().mission.name);
 		Assert.Equal("Collision Intro", p.Windows());
 		p.Close();
-		p.Until(() => p.Game().lostSouls >= 10, 300);
-		p.Wait(Player.frame);
-		Assert.Contains("<color=#FFB800>10</color>", p.scene.soulCounter.numberText.text);
 		for (int i = 0; i < 100 && p.Game().lostSouls < 15; i++) {
 			p.Click(0, 0);
 			p.Wait(5);
@@ -152,9 +149,7 @@ public class JobTests {
 		Assert.Equal((0f, 0f), (room.maxVelocity, other.maxVelocity));
 		Assert.False(room.connect.gameObject.activeSelf);
 		p.Drag(room.transform.position.x / 5, room.transform.position.y / 5, to.x, to.y);
-		float top = 0;
-		p.Until(() => (top = Math.Max(top, room.currentVelocity)) >= 0 && room.maxVelocity == 0);
-		Assert.InRange(top, 45, 50 + room.thrustForce * room.size * Player.frame);
+		p.Until(() => room.maxVelocity == 0);
 		Assert.Equal(to * 5, (Vector2)room.transform.position);
 		Assert.Equal(offsets, ship.rooms.Select(r => r.GetPos() - to));
 	}

@@ -379,23 +379,23 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 		if (eventData.button != PointerEventData.InputButton.Left)
 			return;
 		CancelMove();
-		Room thighRoom = null;
+		Room targetRoom = null;
 		if (eventData.pointerCurrentRaycast.isValid) {
-			thighRoom = eventData.pointerCurrentRaycast.gameObject.GetComponentInParent<Room>();
+			targetRoom = eventData.pointerCurrentRaycast.gameObject.GetComponentInParent<Room>();
 		}
-		Vector3 scrPosBefore = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		Vector3 pointerPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		// The drop point is snapped to the nearest cell centre, a multiple of 5.
-		connect.endPos = new Vector3(Mathf.RoundToInt(scrPosBefore.x / 5) * 5, Mathf.RoundToInt(scrPosBefore.y / 5) * 5);
+		connect.endPos = new Vector3(Mathf.RoundToInt(pointerPos.x / 5) * 5, Mathf.RoundToInt(pointerPos.y / 5) * 5);
 
 		// With no room under the pointer, any fixed room at the snapped cell still counts as the
 		// target.
-		if (thighRoom == null) {
-			ShipType.inst.fixedRooms.TryGetValue((Vector2)(connect.endPos / 5), out thighRoom);
+		if (targetRoom == null) {
+			ShipType.inst.fixedRooms.TryGetValue((Vector2)(connect.endPos / 5), out targetRoom);
 		}
 		// Kinematic (fixed) rooms never move, and a drop onto a cell held by another ship's fixed
 		// room is refused.
 		if (!body.isKinematic) {
-			if (thighRoom == null || thighRoom == this || !thighRoom.ship.isFixed) {
+			if (targetRoom == null || targetRoom == this || !targetRoom.ship.isFixed) {
 				connect.gameObject.SetActive(true);
 				targetPosition = connect.endSprite.transform.position;
 				maxVelocity = 50;
@@ -407,19 +407,19 @@ public class Room : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IEnd
 		if (eventData.button != PointerEventData.InputButton.Left)
 			return;
 		if (connect != null) {
-			Room thighRoom = null;
+			Room targetRoom = null;
 			if (eventData.pointerCurrentRaycast.isValid) {
-				thighRoom = eventData.pointerCurrentRaycast.gameObject.GetComponentInParent<Room>();
+				targetRoom = eventData.pointerCurrentRaycast.gameObject.GetComponentInParent<Room>();
 			}
-			Vector3 scrPosAfter = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-			connect.endPos = new Vector3(Mathf.RoundToInt(scrPosAfter.x / 5) * 5, Mathf.RoundToInt(scrPosAfter.y / 5) * 5);
+			Vector3 pointerPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+			connect.endPos = new Vector3(Mathf.RoundToInt(pointerPos.x / 5) * 5, Mathf.RoundToInt(pointerPos.y / 5) * 5);
 
-			if (thighRoom == null) {
-				ShipType.inst.fixedRooms.TryGetValue((Vector2)(connect.endPos / 5), out thighRoom);
+			if (targetRoom == null) {
+				ShipType.inst.fixedRooms.TryGetValue((Vector2)(connect.endPos / 5), out targetRoom);
 			}
 
 			// Red shows the same refusal rule that OnEndDrag applies.
-			if (body.isKinematic || (thighRoom != null && thighRoom != this && thighRoom.ship.isFixed)) {
+			if (body.isKinematic || (targetRoom != null && targetRoom != this && targetRoom.ship.isFixed)) {
 				connect.SetColor(new Color(1, 0, 0, 0.3f));
 			}
 			else {

@@ -25,14 +25,14 @@ public class ConnectLine : MonoBehaviour {
         beginSprite.transform.position = startTrans != null ? startTrans.position : startPos;
         endSprite.transform.position = endTrans != null ? endTrans.position : endPos;
 
-        Vector3 galPos = endSprite.transform.position - beginSprite.transform.position;
+        Vector3 startToEnd = endSprite.transform.position - beginSprite.transform.position;
 		// The line is hidden when the ends are closer than two endDist gaps, since its trimmed
 		// ends would cross over.
-		lineRenderer.gameObject.SetActive (galPos.magnitude > endDist*2f);
+		lineRenderer.gameObject.SetActive (startToEnd.magnitude > endDist*2f);
 
 		// Both ends are pulled in by endDist so the line stops short of the sprites.
-		lineRenderer.SetPosition (0, beginSprite.transform.position + galPos.normalized*endDist);
-		lineRenderer.SetPosition (1, endSprite.transform.position - galPos.normalized*endDist);
+		lineRenderer.SetPosition (0, beginSprite.transform.position + startToEnd.normalized*endDist);
+		lineRenderer.SetPosition (1, endSprite.transform.position - startToEnd.normalized*endDist);
 	}
 
 	public void SetColor(Color32 color){

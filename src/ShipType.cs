@@ -185,7 +185,7 @@ public class ShipType : MonoBehaviour {
 		r.AddConnection(MakeAirlock(), Vector2.left);
 		r.AddConnection(MakeAirlock(), Vector2.right);
 
-		selfAvatar = ((GameObject) Instantiate(selfPrefab)).GetComponent<Alien>();
+		selfAvatar = Instantiate(selfPrefab).GetComponent<Alien>();
 		selfAvatar.GetComponent<Rigidbody2D>().isKinematic = true;
 		r.AddAlien(selfAvatar);
 
@@ -274,16 +274,16 @@ public class ShipType : MonoBehaviour {
 		if (ship == null) {
 			ship = MakeShip("Ship " + (ships.Count + 1));
 		}
-		var go = Instantiate(roomPrefab).GetComponent<Room>();
-		ship.AddRoom(go);
+		var room = Instantiate(roomPrefab).GetComponent<Room>();
+		ship.AddRoom(room);
 		if (cornerPrefab != null) {
-			go.AddCorner(Instantiate(cornerPrefab), Room.Corner.TopLeft);
-			go.AddCorner(Instantiate(cornerPrefab), Room.Corner.TopRight);
-			go.AddCorner(Instantiate(cornerPrefab), Room.Corner.BottomLeft);
-			go.AddCorner(Instantiate(cornerPrefab), Room.Corner.BottomRight);
+			room.AddCorner(Instantiate(cornerPrefab), Room.Corner.TopLeft);
+			room.AddCorner(Instantiate(cornerPrefab), Room.Corner.TopRight);
+			room.AddCorner(Instantiate(cornerPrefab), Room.Corner.BottomLeft);
+			room.AddCorner(Instantiate(cornerPrefab), Room.Corner.BottomRight);
 		}
 
-		return go;
+		return room;
 	}
 
 	public Connection MakeOpenConnection() {
@@ -334,7 +334,7 @@ public class ShipType : MonoBehaviour {
 		shipCount++;
 		int dir = Random.Range(0, 4);
 		var rooms = new List<Room>();
-		var trim = new List<Vector2> {
+		var directions = new List<Vector2> {
 			Vector2.right,
 			Vector2.down,
 			Vector2.left,
@@ -366,8 +366,8 @@ public class ShipType : MonoBehaviour {
 					var rand = rooms[Random.Range(0, rooms.Count)];
 					// Pick random direction
 					for (int i2 = 0; i2 < 4; i2++) {
-						if (!rand.connections.ContainsKey(trim[(i2 + dir) % 4])) { // Check if connection exists
-							room.SetPos(rand.GetPos() + trim[(i2 + dir) % 4]);
+						if (!rand.connections.ContainsKey(directions[(i2 + dir) % 4])) { // Check if connection exists
+							room.SetPos(rand.GetPos() + directions[(i2 + dir) % 4]);
 							room.MakeOpen();
 							rooms.Add(room);
 							break;
@@ -404,10 +404,10 @@ public class ShipType : MonoBehaviour {
 		while (added == 0) {
 			foreach (Room r in rooms) {
 				for (int i = 0; i < 4; i++) {
-					if (!r.connections.ContainsKey(trim[i]) &&
+					if (!r.connections.ContainsKey(directions[i]) &&
 						Random.Range(0, 2) == 0) {
 						added++;
-						r.AddConnection(MakeAirlock(), trim[i]);
+						r.AddConnection(MakeAirlock(), directions[i]);
 					}
 				}
 			}
@@ -449,7 +449,7 @@ public class ShipType : MonoBehaviour {
 		// Place the new ship
 		foreach (var r in rooms) {
 			// Move all new rooms from the center to the new position
-			r.SetPos(r.lastSetPos - new Vector2(100, 100) + (Vector2) shipPos);
+			r.SetPos(r.lastSetPos - new Vector2(100, 100) + shipPos);
 		}
 
 		// Add souls
@@ -457,8 +457,8 @@ public class ShipType : MonoBehaviour {
 		// Channels go up to 1.4, so some ships come out brighter than full colour.
 		var color = new Color(Random.Range(0.2f, 1.4f), Random.Range(0.2f, 1.4f), Random.Range(0.2f, 1.4f));
 		newShip.SetColor(color);
-		var largerSize = NormalDist(0.6f, 1.2f);
-		var enemyType = Random.value < 0.7f ? alienPrefab : alienAiPrefab;
+		var alienSize = NormalDist(0.6f, 1.2f);
+		var alienType = Random.value < 0.7f ? alienPrefab : alienAiPrefab;
 		foreach (var r in rooms) {
 			r.FindLocks(false);
 			r.SetKinematic(false);
@@ -466,7 +466,7 @@ public class ShipType : MonoBehaviour {
 			// room are not placed.
 			for (int i = 0; i < NormalDist(0, 7) && totalSouls > 0; i++) {
 				totalSouls--;
-				r.AddAlien(MakeAlien(color, enemyType, largerSize));
+				r.AddAlien(MakeAlien(color, alienType, alienSize));
 			}
 		}
 
@@ -489,12 +489,12 @@ public class ShipType : MonoBehaviour {
 	}
 
 	public LifeSupportHint MakeLifeSecondsLeft(Ship s) {
-		var go = Instantiate(lifeHintPrefab).GetComponent<LifeSupportHint>();
-		go.transform.SetParent(lifeHintRoot.transform);
-		go.ship = s;
+		var hint = Instantiate(lifeHintPrefab).GetComponent<LifeSupportHint>();
+		hint.transform.SetParent(lifeHintRoot.transform);
+		hint.ship = s;
 		// A null ship gives a hint with no room.
-		go.room = (s != null) ? s.rooms[0] : null;
-		return go;
+		hint.room = (s != null) ? s.rooms[0] : null;
+		return hint;
 	}
 
 	/// <summary>

@@ -46,10 +46,10 @@ public class Ship : MonoBehaviour {
 	public float LifeSupportSecondsLeft() {
 		if (aliens.Count <= lifeSupportGen)
 			return -1;
-		float	a = (float)aliens.Count(x => x.isAlive) - lifeSupportGen;
-		if (a <= 0)
+		float drain = aliens.Count(x => x.isAlive) - lifeSupportGen;
+		if (drain <= 0)
 			return -1;
-		return lifeSupport / a;
+		return lifeSupport / drain;
 	}
 
 	public void AddRoom(Room r) {

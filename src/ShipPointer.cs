@@ -52,29 +52,29 @@ public class ShipPointer : MonoBehaviour {
 
 		#endregion
 
-		Vector2 viewportPos = RectTransformUtility.WorldToScreenPoint(Camera.main, ship.rooms[0].transform.position);
+		Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(Camera.main, ship.rooms[0].transform.position);
 		// The box is inset 15 px on each side so the arrow stays fully on screen.
 		Bounds screenBounds = new Bounds(new Vector2(Screen.width / 2, Screen.height / 2), new Vector2(Screen.width - 30, Screen.height - 30)); // Gets screen bounds
 
 		// This ray runs from the ship's screen point toward the centre. Its hit distance is where
 		// it enters the inset box.
-		Ray ray = new Ray(viewportPos, screenBounds.center - (Vector3) viewportPos);
+		Ray ray = new Ray(screenPos, screenBounds.center - (Vector3) screenPos);
 
 		float end = 0;
 		screenBounds.IntersectRay(ray, out end);
 
 		transform.position = ray.GetPoint(end);
 
-		RotateTo(viewportPos);
+		RotateTo(screenPos);
 	}
 
 	/// <summary>
 	/// Turns the arrow so its x axis faces the given screen point.
 	/// </summary>
 	public void RotateTo(Vector3 pos) {
-		var angle = pos - transform.position;
-		var angles = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg;
-		transform.rotation = Quaternion.AngleAxis(angles, Vector3.forward);
+		var dir = pos - transform.position;
+		var angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+		transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
 	}
 
 	public void LateUpdate() { // Clear Frustum planes
